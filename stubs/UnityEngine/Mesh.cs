@@ -1,0 +1,5 @@
+// A stand-in for the Unity engine's mesh, which these machines lack.
+namespace UnityEngine {
+	public class Mesh {
+	}
+}
