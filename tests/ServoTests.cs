@@ -47,6 +47,13 @@ public class ServoTests {
 	}
 
 	[Fact]
+	public void VelocityServoGivesNoForceOnceAtItsTarget() {
+		VelocityServo servo = new VelocityServo();
+		Assert.Equal(1, servo.Force(0, 1, 1));
+		Assert.Equal(0, servo.Force(1, 1, 1));
+	}
+
+	[Fact]
 	public void RotationServoTurnsTheShortWayToItsTarget() {
 		RotationServo servo = new RotationServo();
 		double angle = 350, velocity = 0;

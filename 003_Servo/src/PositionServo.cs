@@ -9,13 +9,14 @@ namespace Servo {
         public double approximateExpectedMass = 1;
         public double Force(double velocity, double inTargetAcceleration, double elapsedTime) {
             // Only 0/0 gives NaN. A nonzero force over zero acceleration gives infinity, which
-            // passes this check and ends at the maxForce clamp.
+            // passes this check and ends at the maxForce clamp, or gives no force where the target
+            // acceleration is 0.
             double currentMassLikeResistance = Math.Abs(lastForce / lastAcceleration);
             if (Double.IsNaN(currentMassLikeResistance)) {
                 // have to guess
                 currentMassLikeResistance = approximateExpectedMass;
             }
-            double calculatedForce = currentMassLikeResistance * inTargetAcceleration;
+            double calculatedForce = inTargetAcceleration == 0 ? 0 : currentMassLikeResistance * inTargetAcceleration;
             if (Math.Abs(calculatedForce) > maxForce) {
                 // limit
                 calculatedForce = maxForce * Math.Sign(calculatedForce);
