@@ -34,10 +34,11 @@ public class RaceTests {
 		RaceScript race = new GameObject("Race").AddComponent<RaceScript>();
 		race.laps = 2;
 		Engine.Frame(0.02f);
+		Vector3[] centres = race.trackMechanics.player.track.InterpolatedPositions();
 		for (int frame = 0; frame < 10000 && !race.trackMechanics.playerLapCounter.isFinished; frame++) {
 			Engine.Frame(0.02f);
 			foreach (Ship ship in race.trackMechanics.ships.Append(race.trackMechanics.player)) {
-				Vector3 fromCentreLine = ship.transform.position - ship.track.InterpolatedPositions().OrderBy(c => (ship.transform.position - c).magnitude).First();
+				Vector3 fromCentreLine = ship.transform.position - centres.OrderBy(c => (ship.transform.position - c).magnitude).First();
 				Assert.True(fromCentreLine.magnitude < 0.5f);
 			}
 		}
