@@ -255,7 +255,7 @@ namespace Control3D
 			else
 			{
 				float fraction = Vector3.Dot (DecomposeMe, BasisVector) / (BasisVectorMagnitude * BasisVectorMagnitude);
-				OutAlongBasis = BasisVector * (float) fraction;
+				OutAlongBasis = BasisVector * fraction;
 				OutOrthogonal = DecomposeMe - OutAlongBasis;
 			}
 		}
@@ -322,7 +322,7 @@ namespace Control3D
 		public static float DegreesToRadians(float inDegrees)
 		{
 			// For example 180 degrees gives 180/360 * 2π = π.
-			return (((float)inDegrees) / 360.0f) * 2.0f * (float)Mathf.PI;
+			return (inDegrees / 360.0f) * 2.0f * Mathf.PI;
 		}
 		
 		public static YawPitchRoll RadiansToDegrees(YawPitchRoll inYawPitchRoll)
@@ -336,7 +336,7 @@ namespace Control3D
 		
 		public static float RadiansToDegrees(float inRadians)
 		{
-			return (((float)inRadians) / (2.0f * (float)Mathf.PI)) * 360.0f;
+			return (inRadians / (2.0f * Mathf.PI)) * 360.0f;
 		}
 		
 		/// <summary>

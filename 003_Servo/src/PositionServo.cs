@@ -66,7 +66,7 @@ namespace Servo {
         static double WrapAngleDegrees(double angle) {
             // IEEERemainder gives a value in [-180, 180]. The step below then maps it into (0,
             // 360], so 0 becomes 360 and -90 becomes 270.
-            angle = (double)Math.IEEERemainder(angle, 360.0d);
+            angle = Math.IEEERemainder(angle, 360.0d);
             if( angle <= 0) {
                 angle += 360;
             } else {
