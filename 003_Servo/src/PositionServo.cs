@@ -150,22 +150,22 @@ namespace Servo {
             // since there is risk of oscillation defeating the usefulness of the servo mechanism
 
             // we can begin to deccelerate based on an acceleration curve
-            double accelerationSlope2x = Math.Pow(4.0 * Math.Abs(position) / accelerationSlope, 0.25);
-            double elapsedTimeInDeccelerationCurveFunction = accelerationSlope * Math.Pow(accelerationSlope2x, 3) / 3;
-            double accelerationMagnitudeFunction = accelerationSlope * Math.Pow(accelerationSlope2x, 2) / 2;
+            double elapsedTimeInDecelerationCurve = Math.Pow(4.0 * Math.Abs(position) / accelerationSlope, 0.25);
+            double velocityInDecelerationCurveFunction = accelerationSlope * Math.Pow(elapsedTimeInDecelerationCurve, 3) / 3;
+            double accelerationMagnitudeFunction = accelerationSlope * Math.Pow(elapsedTimeInDecelerationCurve, 2) / 2;
 
             // The threshold takes the sign opposite to the position, so it marks the speed toward
             // the target beyond which the curve brakes instead of accelerating.
-            elapsedTimeInDeccelerationCurveFunction *= -Math.Sign(position);
+            velocityInDecelerationCurveFunction *= -Math.Sign(position);
 
             if(position < 0) {
-                if(velocity <= elapsedTimeInDeccelerationCurveFunction) {
+                if(velocity <= velocityInDecelerationCurveFunction) {
                     return accelerationMagnitudeFunction;
                 } else {
                     return -accelerationMagnitudeFunction;
                 }
             } else {
-                if(velocity >= elapsedTimeInDeccelerationCurveFunction) {
+                if(velocity >= velocityInDecelerationCurveFunction) {
                     return -accelerationMagnitudeFunction;
                 } else {
                     return accelerationMagnitudeFunction;
