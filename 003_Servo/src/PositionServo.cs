@@ -181,8 +181,7 @@ namespace Servo {
             // This is the acceleration that would reach the target velocity in one step. For
             // example, target 10, current 4 and elapsedTime 0.5 give 12.
             double acceleration = (inTargetVelocity - inCurrentVelocity) / elapsedTime;
-            double force = accelerationServo.Force(inCurrentVelocity, acceleration, elapsedTime);
-            return force;
+            return accelerationServo.Force(inCurrentVelocity, acceleration, elapsedTime);
         }
     }
     

@@ -44,12 +44,10 @@ namespace Assets.Scripts.TrackData {
 			interpolatedCenters = interpolatedPositionTangents.ToArray();
 			// now generate rings from these
 			List<Ring> rings = new List<Ring>();
-			Ring tmpRing = new Ring ();
 			// One ring per centre point; with 32 samples per segment and 4 segments that is 4*31+1
 			// = 125 rings.
 			for (int i = 0; i < interpolatedPositionTangents.Count; i ++) {
-				tmpRing = Ring.BuildRing (interpolatedPositionTangents [i], ringRadius, pointsPerRing);
-				rings.Add (tmpRing);
+				rings.Add (Ring.BuildRing (interpolatedPositionTangents [i], ringRadius, pointsPerRing));
 			}
 			QuadMesh qm = new QuadMesh();
 			// Rows are rings and columns are ring points; every ring is assumed to have as many
